@@ -1,0 +1,67 @@
+using ZENSAVIK.Common;
+using ZENSAVIK.Common.Resources.Strings;
+using ZENSAVIK.Common.Services;
+using ZENSAVIK.Common.Services.Implementations;
+using Caliburn.Micro;
+using System;
+
+namespace ZENSAVIK.UI.ViewModels.Behaviors
+{
+    public sealed class Windows7Behavior : WindowsSpecificBehavior
+    {
+        #region Public Properties
+
+        public override string UsbBlockerTabDescription
+        {
+            get
+            {
+                return Text.TabUsbBlockerDescription;
+            }
+        }
+
+        #endregion Public Properties
+
+        #region Overridden Public Methods
+
+        public override PcHealthCenterTaskViewModel CreatePcHealthCenterTaskViewModel(
+            PcHealthCenterTask pcTask)
+        {
+            Validator.NotNull(pcTask, "pcTask");
+
+            PcHealthCenterTaskViewModel vm = null;
+            switch (pcTask.Type)
+            {
+                case PcHealthSchedulerType.BackupApplication:
+                    // A backup task gets a view model only when the backup service is configured;
+                    // otherwise null is returned and the caller must handle it.
+                    if (IoC.Get<IBackupRecoverService>().IsConfigured)
+                    {
+                        vm = new PcHealthCenterTaskViewModel(pcTask);
+                    }
+
+                    break;
+
+                case PcHealthSchedulerType.WindowsUpdate:
+                    // The cast assumes every WindowsUpdate task is a
+                    // WindowsUpdatePcHealthCenterTask and throws InvalidCastException otherwise.
+                    vm = new WindowsUpdateTaskViewModel((WindowsUpdatePcHealthCenterTask)pcTask);
+                    break;
+
+                default:
+                    vm = new PcHealthCenterTaskViewModel(pcTask);
+                    break;
+            }
+            return vm;
+        }
+
+        /// <summary>
+        /// Allows every task type regardless of the version checks in the base class.
+        /// </summary>
+        public override bool CanScheduleTask(PcHealthSchedulerType task)
+        {
+            return true;
+        }
+
+        #endregion Overridden Public Methods
+    }
+}
