@@ -53,9 +53,9 @@ namespace ZENSAVIK.CleanupSchedulerTool
         static void CurrentDomainOnUnhandledException(
             object sender, UnhandledExceptionEventArgs e)
         {
-            // ExceptionObject may be a non-Exception object. The cast would then throw, so the
-            // null check only handles a null object.
-            var exception = (Exception)e.ExceptionObject;
+            // ExceptionObject may be a non-Exception object; the safe cast turns it into null,
+            // which is logged as a plain message.
+            var exception = e.ExceptionObject as Exception;
             if (null != exception)
             {
                 Logger.Error(exception);
