@@ -57,7 +57,7 @@ namespace ZENSAVIK.Common
         /// </summary>
         /// <param name="text">String to capitalize.</param>
         /// <returns>Capitalized string.</returns>
-        public static string Capitalize(string text)
+        public static string Capitalize(this string text)
         {
             if (string.IsNullOrEmpty(text))
             {

@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Threading;
 using System.Windows.Threading;
 using ZENSAVIK.Common;
-using ZENSAVIK.Common.Resources;
+using Strings = ZENSAVIK.Common.Resources.Strings;
 using NLog;
 
 namespace ZENSAVIK.Notifier

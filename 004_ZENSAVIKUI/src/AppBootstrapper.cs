@@ -347,9 +347,10 @@ namespace ZENSAVIK.UI
                 Logger.Warn("Application does not have elevated access and will be closed.");
 
                 LANLETRAMessageBox.Error(ZENSAVIK.Common.Resources.Strings.Text.DoesNotHaveEnoughRights);
-                // Execution continues after this call, so the root view is still requested below;
-                // Shutdown only ends the app once the dispatcher processes it.
+                // Shutdown only ends the app once the dispatcher processes it, so returning here
+                // keeps the root view from being shown.
                 Application.Shutdown();
+                return;
             }
 
             if (IsLocalizationTestMode())

@@ -25,7 +25,7 @@ namespace ZENSAVIK.Common.ExternalLaunch
             {
                 // On Windows 8.0 the Win+P chord is simulated instead of messaging the client.
                 // Both keys are pressed before either is released.
-                if (SystemUtils.GetWindowVersion() == WindowsVersion.Windows80)
+                if (SystemUtils.GetWindowVersion() == WindowsVersion.Win8)
                 {
                     KeyboardSend.KeyDown(System.Windows.Forms.Keys.LWin);
                     KeyboardSend.KeyDown(System.Windows.Forms.Keys.P);

@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Threading;
 using ZENSAVIK.Common;
-using ZENSAVIK.Common.Resources;
+using Strings = ZENSAVIK.Common.Resources.Strings;
 using ZENSAVIK.Common.Services;
 using ZENSAVIK.Common.Win32;
 using Caliburn.Micro;

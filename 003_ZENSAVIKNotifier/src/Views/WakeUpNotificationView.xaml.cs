@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Forms;
-using ZENSAVIK.Common.Resources;
+using Strings = ZENSAVIK.Common.Resources.Strings;
 using ZENSAVIK.UI;
 using NLog;
 using ContextMenuStrip = System.Windows.Forms.ContextMenuStrip;

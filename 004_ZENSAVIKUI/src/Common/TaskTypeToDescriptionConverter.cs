@@ -42,11 +42,11 @@ namespace ZENSAVIK.UI.Common
                     name = Text.TaskDefragmentation;
                     break;
 
-                case PcHealthSchedulerType.DiskBackupRestore:
+                case PcHealthSchedulerType.DataBackupRestore:
                     name = Text.TaskBackup;
                     break;
 
-                case PcHealthSchedulerType.WindowsUpdates:
+                case PcHealthSchedulerType.WindowsUpdate:
                     name = Text.TaskUpdate;
                     break;
 

@@ -79,11 +79,11 @@ namespace ZENSAVIK.UI.Common
                     fileNamePortion = "defragmentation";
                     break;
 
-                case PcHealthSchedulerType.DiskBackupRestore:
+                case PcHealthSchedulerType.DataBackupRestore:
                     fileNamePortion = "backup";
                     break;
 
-                case PcHealthSchedulerType.WindowsUpdates:
+                case PcHealthSchedulerType.WindowsUpdate:
                     fileNamePortion = "update";
                     break;
             }

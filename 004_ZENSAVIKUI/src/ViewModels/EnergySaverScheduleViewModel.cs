@@ -126,7 +126,7 @@ namespace ZENSAVIK.UI.ViewModels
                     // The dialog and the ShutDownTime change are queued instead of run inside the
                     // validation getter. After the change the times differ, so revalidation does
                     // not queue them again.
-                    System.Windows.Threading.Dispatcher.CurrentDispatcher.BeginInvoke(new Action(() =>
+                    System.Windows.Threading.Dispatcher.CurrentDispatcher.BeginInvoke(new System.Action(() =>
                     {
                         _windowManager.ShowDialog(new WarningViewModel
                         {

@@ -308,7 +308,7 @@ namespace ZENSAVIK.UI.ViewModels
                                 str = new StringBuilder(ZENSAVIK.Common.Resources.Strings.Text.EnergySaverViewModel_UpdateAndValidate_The_following_tasks_conflict_with_this_schedule_);
                                 str.Append(Environment.NewLine);
                             }
-                            str.AppendLine(string.Format(ZENSAVIK.Common.Resources.Strings.Text.EnergySaverViewModel_UpdateAndValidate__TaskNameParagraph, task.Type.GetTypeName()));
+                            str.AppendLine(string.Format(ZENSAVIK.Common.Resources.Strings.Text.EnergySaverViewModel_UpdateAndValidate__TaskNameParagraph, TaskTypeToDescriptionConverter.GetTypeName(task.Type)));
                         }
                     }
                 }
@@ -332,7 +332,7 @@ namespace ZENSAVIK.UI.ViewModels
             if (task != null && windowsSpecific.CanScheduleTask(task.Type))
             {
                 res = true;
-                if (task.Type == PcHealthSchedulerType.BackupAndRecover)
+                if (task.Type == PcHealthSchedulerType.DataBackupRestore)
                 {
                     var backupRecover = IoC.Get<IBackupRecoverService>();
                     res = backupRecover.IsConfigured;

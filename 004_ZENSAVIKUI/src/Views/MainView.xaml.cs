@@ -15,7 +15,6 @@ using ZENSAVIK.Common.Controls;
 using ZENSAVIK.Common.Services;
 using ZENSAVIK.Common.Services.Implementations;
 using ZENSAVIK.Common.Win32;
-using ZENSAVIK.Common.WPF.Extensions;
 using ZENSAVIK.Common.WPF.Localization;
 using ZENSAVIK.UI.ViewModels;
 using ZENSAVIK.UI.ViewModels.Behaviors;

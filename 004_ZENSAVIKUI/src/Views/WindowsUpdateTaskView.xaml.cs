@@ -25,7 +25,7 @@ namespace ZENSAVIK.UI.Views {
 
             Delay = TimeSpan.FromMilliseconds(500d);
 
-            if (!IoC.Get<WindowsSpecificBehavior>().CanScheduleTask(PcHealthSchedulerType.WindowsUpdateMDM))
+            if (!IoC.Get<WindowsSpecificBehavior>().CanScheduleTask(PcHealthSchedulerType.WindowsUpdate))
             {
                 EditScheduleSection.IsEnabled = false;
             }

@@ -31,7 +31,7 @@ namespace ZENSAVIK.UI.ViewModels.Behaviors
             PcHealthCenterTaskViewModel vm = null;
             switch (pcTask.Type)
             {
-                case PcHealthSchedulerType.BackupApplication:
+                case PcHealthSchedulerType.DataBackupRestore:
                     // A backup task gets a view model only when the backup service is configured;
                     // otherwise null is returned and the caller must handle it.
                     if (IoC.Get<IBackupRecoverService>().IsConfigured)

@@ -31,11 +31,11 @@ namespace ZENSAVIK.UI.ViewModels.Behaviors
             {
                 case PcHealthSchedulerType.WindowsUpdate:
                     // Allowed only on Vista or earlier, and backups only on Win7 or earlier,
-                    // relying on the ordering of WindowVersion values.
-                    result = SystemUtils.GetWindowVersion() <= WindowVersion.Vista;
+                    // relying on the ordering of WindowsVersion values.
+                    result = SystemUtils.GetWindowVersion() <= WindowsVersion.Vista;
                     break;
-                case PcHealthSchedulerType.BackupApplication:
-                    result = SystemUtils.GetWindowVersion() <= WindowVersion.Win7;
+                case PcHealthSchedulerType.DataBackupRestore:
+                    result = SystemUtils.GetWindowVersion() <= WindowsVersion.Win7;
                     break;
             }
 
