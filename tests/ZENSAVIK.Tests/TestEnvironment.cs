@@ -19,6 +19,17 @@ namespace ZENSAVIK.Tests
             Root = Path.Combine(Path.GetTempPath(), "zensavik-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Root);
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Root, "registry"));
+            // The shared settings file of the UI and the Notifier, in the test's folder.
+            typeof(ZENSAVIK.Common.SharedAppSettingsProvider)
+                .GetField("SettingsFilePath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .SetValue(null, Path.Combine(Root, "Settings.xml"));
+        }
+
+        /// <summary>
+        /// Runs the static constructor, so the registry and the settings file are the test's.
+        /// </summary>
+        public static void Use()
+        {
         }
 
         public static string NewFolder(string name)

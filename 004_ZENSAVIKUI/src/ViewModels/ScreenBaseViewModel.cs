@@ -16,6 +16,17 @@ namespace ZENSAVIK.UI.ViewModels
         protected ScreenBaseViewModel(IWindowManager windowManager)
             : base(windowManager)
         {
+            if (CultureResources.IsAvailable)
+            {
+                FollowCultureChanges();
+            }
+        }
+
+        /// <summary>
+        /// Kept out of the constructor because it names WPF types, which only WPF can load.
+        /// </summary>
+        private void FollowCultureChanges()
+        {
             // The handler is attached only if a provider already exists at construction; a
             // provider created later does not trigger culture refreshes for this screen.
             if (CultureResources.ResourceProvider != null)
