@@ -1,0 +1,45 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Threading;
+using TaskSchedulerStandIn;
+using Xunit;
+using ZENSAVIK.Common;
+using ZENSAVIK.Common.Services.Implementations;
+using ZENSAVIK.Notifier.ViewModels;
+
+namespace ZENSAVIK.Tests
+{
+    public sealed class NotifierTests : IDisposable
+    {
+        private readonly CultureInfo _culture = Thread.CurrentThread.CurrentCulture;
+        private readonly CultureInfo _uiCulture = Thread.CurrentThread.CurrentUICulture;
+
+        public NotifierTests()
+        {
+            TestEnvironment.Use();
+        }
+
+        public void Dispose()
+        {
+            Thread.CurrentThread.CurrentCulture = _culture;
+            Thread.CurrentThread.CurrentUICulture = _uiCulture;
+        }
+
+        [Fact]
+        public void CountdownSpeaksTheLanguageSavedInSettings()
+        {
+            // What the UI's Settings screen saves, the Notifier reads from the shared file.
+            new AppSettings { CurrentLanguage = "de" }.Save();
+
+            var viewModel = new NotificationViewModel(new EnergySaverService(new InMemoryTaskScheduler()));
+
+            Assert.Equal("de-DE", Thread.CurrentThread.CurrentUICulture.Name);
+            Assert.Equal(
+                new[] { TimeSpan.FromMinutes(15), TimeSpan.FromMinutes(30), TimeSpan.FromHours(1), TimeSpan.FromHours(2), TimeSpan.FromHours(4) },
+                viewModel.Intervals.Values.ToArray());
+            Assert.Equal(TimeSpan.FromMinutes(15), viewModel.SelectedInterval);
+            Assert.False(viewModel.IsPostponed);
+        }
+    }
+}
