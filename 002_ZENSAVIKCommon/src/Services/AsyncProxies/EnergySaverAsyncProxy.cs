@@ -3,44 +3,20 @@ using System.Linq;
 
 namespace ZENSAVIK.Common.Services.AsyncProxies
 {
-    /// <summary>
-    /// Puts writes on the shared AsyncWorker, so the screen doesn't wait for them; a read first
-    /// waits for the queued writes. The service is used by one thread at a time.
-    /// </summary>
-    public sealed class EnergySaverAsyncProxy : IEnergySaverService
+    public sealed class EnergySaverAsyncProxy : AsyncServiceProxy<IEnergySaverService>, IEnergySaverService
     {
-        private readonly IEnergySaverService _service;
-        private readonly AsyncWorker _worker;
-        private readonly object _lock = new object();
-
-        public EnergySaverAsyncProxy(IEnergySaverService service, AsyncWorker worker)
+        public EnergySaverAsyncProxy(IEnergySaverService service, AsyncWorker worker) : base(service, worker)
         {
-            Validator.NotNull(service, "service");
-            Validator.NotNull(worker, "worker");
-
-            _service = service;
-            _worker = worker;
         }
 
         public bool SleepEnabled
         {
-            get
-            {
-                _worker.WaitForCompletion();
-                lock (_lock)
-                {
-                    return _service.SleepEnabled;
-                }
-            }
+            get { return Read(x => x.SleepEnabled); }
         }
 
         public IList<EnergySaverSchedule> GetWeeklySchedule()
         {
-            _worker.WaitForCompletion();
-            lock (_lock)
-            {
-                return _service.GetWeeklySchedule();
-            }
+            return Read(x => x.GetWeeklySchedule());
         }
 
         /// <summary>
@@ -51,24 +27,12 @@ namespace ZENSAVIK.Common.Services.AsyncProxies
             Validator.NotNull(schedule, "schedule");
 
             var copy = schedule.Select(x => (EnergySaverSchedule)x.Clone()).ToList();
-            _worker.QueueWorkItem(() =>
-            {
-                lock (_lock)
-                {
-                    _service.SaveWeeklySchedule(copy);
-                }
-            });
+            Write(x => x.SaveWeeklySchedule(copy));
         }
 
         public void RestoreDefaults()
         {
-            _worker.QueueWorkItem(() =>
-            {
-                lock (_lock)
-                {
-                    _service.RestoreDefaults();
-                }
-            });
+            Write(x => x.RestoreDefaults());
         }
     }
 }

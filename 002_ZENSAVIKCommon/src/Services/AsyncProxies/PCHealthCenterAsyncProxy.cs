@@ -2,32 +2,15 @@ using System.Collections.Generic;
 
 namespace ZENSAVIK.Common.Services.AsyncProxies
 {
-    /// <summary>
-    /// Puts writes on the shared AsyncWorker, so the screen doesn't wait for them; a read first
-    /// waits for the queued writes. The service is used by one thread at a time.
-    /// </summary>
-    public sealed class PCHealthCenterAsyncProxy : IPCHealthCenterService
+    public sealed class PCHealthCenterAsyncProxy : AsyncServiceProxy<IPCHealthCenterService>, IPCHealthCenterService
     {
-        private readonly IPCHealthCenterService _service;
-        private readonly AsyncWorker _worker;
-        private readonly object _lock = new object();
-
-        public PCHealthCenterAsyncProxy(IPCHealthCenterService service, AsyncWorker worker)
+        public PCHealthCenterAsyncProxy(IPCHealthCenterService service, AsyncWorker worker) : base(service, worker)
         {
-            Validator.NotNull(service, "service");
-            Validator.NotNull(worker, "worker");
-
-            _service = service;
-            _worker = worker;
         }
 
         public IList<PcHealthCenterTask> GetTasks()
         {
-            _worker.WaitForCompletion();
-            lock (_lock)
-            {
-                return _service.GetTasks();
-            }
+            return Read(x => x.GetTasks());
         }
 
         /// <summary>
@@ -38,24 +21,12 @@ namespace ZENSAVIK.Common.Services.AsyncProxies
             Validator.NotNull(task, "task");
 
             var copy = (PcHealthCenterTask)task.Clone();
-            _worker.QueueWorkItem(() =>
-            {
-                lock (_lock)
-                {
-                    _service.SaveTask(copy);
-                }
-            });
+            Write(x => x.SaveTask(copy));
         }
 
         public void RestoreDefaults()
         {
-            _worker.QueueWorkItem(() =>
-            {
-                lock (_lock)
-                {
-                    _service.RestoreDefaults();
-                }
-            });
+            Write(x => x.RestoreDefaults());
         }
     }
 }
