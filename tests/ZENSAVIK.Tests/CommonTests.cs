@@ -9,22 +9,8 @@ using ZENSAVIK.Common.WPF.Converters;
 
 namespace ZENSAVIK.Tests
 {
-    public sealed class CommonTests : IDisposable
+    public sealed class CommonTests : CultureRestoringTests
     {
-        private readonly CultureInfo _culture = Thread.CurrentThread.CurrentCulture;
-        private readonly CultureInfo _uiCulture = Thread.CurrentThread.CurrentUICulture;
-
-        public CommonTests()
-        {
-            TestEnvironment.Use();
-        }
-
-        public void Dispose()
-        {
-            Thread.CurrentThread.CurrentCulture = _culture;
-            Thread.CurrentThread.CurrentUICulture = _uiCulture;
-        }
-
         [Fact]
         public void DaysAreAbbreviatedInTheCulturesWeekOrder()
         {

@@ -10,22 +10,8 @@ using ZENSAVIK.Notifier.ViewModels;
 
 namespace ZENSAVIK.Tests
 {
-    public sealed class NotifierTests : IDisposable
+    public sealed class NotifierTests : CultureRestoringTests
     {
-        private readonly CultureInfo _culture = Thread.CurrentThread.CurrentCulture;
-        private readonly CultureInfo _uiCulture = Thread.CurrentThread.CurrentUICulture;
-
-        public NotifierTests()
-        {
-            TestEnvironment.Use();
-        }
-
-        public void Dispose()
-        {
-            Thread.CurrentThread.CurrentCulture = _culture;
-            Thread.CurrentThread.CurrentUICulture = _uiCulture;
-        }
-
         [Fact]
         public void CountdownSpeaksTheLanguageSavedInSettings()
         {

@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -37,6 +39,26 @@ namespace ZENSAVIK.Tests
             string path = Path.Combine(Root, name + "-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(path);
             return path;
+        }
+    }
+
+    /// <summary>
+    /// For tests that change the thread's cultures: they are put back after each test.
+    /// </summary>
+    public abstract class CultureRestoringTests : IDisposable
+    {
+        private readonly CultureInfo _culture = Thread.CurrentThread.CurrentCulture;
+        private readonly CultureInfo _uiCulture = Thread.CurrentThread.CurrentUICulture;
+
+        protected CultureRestoringTests()
+        {
+            TestEnvironment.Use();
+        }
+
+        public void Dispose()
+        {
+            Thread.CurrentThread.CurrentCulture = _culture;
+            Thread.CurrentThread.CurrentUICulture = _uiCulture;
         }
     }
 }

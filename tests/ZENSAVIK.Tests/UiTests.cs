@@ -156,8 +156,8 @@ namespace ZENSAVIK.Tests
             var screen = Active<EnergySaverViewModel>();
 
             Assert.Equal(7, screen.WeeklySchedule.Count);
-            Assert.Equal(DateTime.Now.FirstDateOfWeekForTest(), screen.WeeklySchedule[0].Date);
-            Assert.Equal(screen.WeeklySchedule.Select(x => x.Date.DayOfWeek).Distinct().Count(), 7);
+            Assert.Equal(ZENSAVIK.Common.Extensions.DateTimeExtensions.FirstDateOfWeek(DateTime.Now), screen.WeeklySchedule[0].Date);
+            Assert.Equal(7, screen.WeeklySchedule.Select(x => x.Date.DayOfWeek).Distinct().Count());
 
             var day = screen.WeeklySchedule[3];
             day.ShutDownEnabled = true;
@@ -366,14 +366,6 @@ namespace ZENSAVIK.Tests
             validator.BuildTimeline(new[] { Day(DaysOfTheWeek.Sunday, 7, 0.25), Day(DaysOfTheWeek.Saturday, 7, 20) });
             Assert.False(validator.HasEnoughTime(DateTime.Today.AddHours(0.25), DaysOfTheWeek.Sunday, 30));
             Assert.True(validator.HasEnoughTime(DateTime.Today.AddHours(12), DaysOfTheWeek.Sunday | DaysOfTheWeek.Saturday, 30));
-        }
-    }
-
-    internal static class WeekForTest
-    {
-        public static DateTime FirstDateOfWeekForTest(this DateTime now)
-        {
-            return ZENSAVIK.Common.Extensions.DateTimeExtensions.FirstDateOfWeek(now);
         }
     }
 }
