@@ -62,7 +62,13 @@ namespace ZENSAVIK.Common
                 Dictionary<string, string> stored = Load();
                 foreach (SettingsPropertyValue value in collection)
                 {
-                    stored[value.Name] = value.SerializedValue as string;
+                    // A setting never set has no serialized value (null, or empty under Mono): it
+                    // stays out of the file and keeps its default.
+                    string text = value.SerializedValue as string;
+                    if (!string.IsNullOrEmpty(text))
+                    {
+                        stored[value.Name] = text;
+                    }
                 }
 
                 Directory.CreateDirectory(Path.GetDirectoryName(SettingsFilePath));

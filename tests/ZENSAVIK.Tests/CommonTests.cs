@@ -23,16 +23,13 @@ namespace ZENSAVIK.Tests
         }
 
         [Fact]
-        public void SavedSettingIsReadBackByAnotherReader()
+        public void SavingOneSettingKeepsTheDefaultOfAnotherNeverSet()
         {
-            AppSettings.Default.CurrentLanguage = "fr";
-            AppSettings.Default.PcHeathTaskReservedTime = 45;
-            AppSettings.Default.Save();
+            new AppSettings { HideWhenMinimized = true }.Save();
 
             var fresh = new AppSettings();
-            Assert.Equal("fr", fresh.CurrentLanguage);
-            Assert.Equal(45, fresh.PcHeathTaskReservedTime);
-            Assert.Equal(TimeSpan.FromSeconds(1), fresh.BackupServicePollInterval);
+            Assert.True(fresh.HideWhenMinimized);
+            Assert.Equal("Win 7", fresh.WindowsBehavior);
         }
 
         [Fact]

@@ -45,9 +45,14 @@ namespace ZENSAVIK.Common.Controls
 				return;
 			}
 
-			_instance._errorsCount++;
-			_instance.ShowError.Content = "Error(s): " + _instance._errorsCount;
-			_instance.ShowError.Visibility = Visibility.Visible;
+			// Errors are logged on any thread; the control is changed on its own dispatcher.
+			DevInfo instance = _instance;
+			instance.Dispatcher.BeginInvoke(new Action(() =>
+			{
+				instance._errorsCount++;
+				instance.ShowError.Content = "Error(s): " + instance._errorsCount;
+				instance.ShowError.Visibility = Visibility.Visible;
+			}));
 		}
 
 		private void ErrorClick(object sender, RoutedEventArgs e)

@@ -48,14 +48,14 @@ namespace ZENSAVIK.Common.SystemWrapper
                 definition.RegistrationInfo.Description = task.Name;
                 definition.Triggers.Add(new WeeklyTrigger(task.Days)
                 {
-                    StartBoundary = DateTime.Today.Add(task.Time.TimeOfDay)
+                    // Unspecified, so the task keeps its wall-clock time in every time zone.
+                    StartBoundary = DateTime.SpecifyKind(DateTime.Today.Add(task.Time.TimeOfDay), DateTimeKind.Unspecified)
                 });
                 definition.Actions.Add(new ExecAction(task.Program, task.Arguments, Path.GetDirectoryName(task.Program)));
                 definition.Settings.Enabled = task.Enabled;
                 definition.Settings.WakeToRun = task.WakeToRun;
                 definition.Settings.DisallowStartIfOnBatteries = false;
                 definition.Settings.StopIfGoingOnBatteries = false;
-                definition.Settings.StartWhenAvailable = true;
                 definition.Principal.LogonType = TaskLogonType.InteractiveToken;
                 definition.Principal.RunLevel = TaskRunLevel.Highest;
                 service.RootFolder.RegisterTaskDefinition(task.Name, definition);

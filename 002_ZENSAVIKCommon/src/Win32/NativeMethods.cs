@@ -53,11 +53,11 @@ namespace ZENSAVIK.Common.Win32
         public static extern int CM_Reenumerate_DevNode(int devInst, int flags);
 
         [DllImport("powrprof.dll", SetLastError = true)]
-        [return: MarshalAs(UnmanagedType.Bool)]
+        [return: MarshalAs(UnmanagedType.U1)]
         public static extern bool SetSuspendState(bool hibernate, bool forceCritical, bool disableWakeEvent);
 
         [DllImport("powrprof.dll")]
-        [return: MarshalAs(UnmanagedType.Bool)]
+        [return: MarshalAs(UnmanagedType.U1)]
         public static extern bool IsPwrSuspendAllowed();
     }
 }

@@ -169,9 +169,9 @@ namespace ZENSAVIK.Notifier.ViewModels
                 const bool force = true;
                 var hibernate = false;
 
-                // hibernate false requests sleep; both true flags force the suspend and pass true
-                // for the wake-event argument.
-                var result = NativeMethods.SetSuspendState(hibernate, force, force);
+                // hibernate false requests sleep; force suspends at once, and wake events stay
+                // enabled so that the wake-up tasks can wake the computer.
+                var result = NativeMethods.SetSuspendState(hibernate, force, false);
                 // Read right after the call; any nonzero code is logged as a failed suspend.
                 var error = Marshal.GetLastWin32Error();
                 if (error != 0)

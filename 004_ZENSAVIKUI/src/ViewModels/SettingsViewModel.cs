@@ -220,6 +220,8 @@ namespace ZENSAVIK.UI.ViewModels
 
                     autoRunTask.Actions.Add(new ExecAction(Application.ExecutablePath, null, AppDomain.CurrentDomain.BaseDirectory));
 #pragma warning restore 612,618
+                    // The UI needs administrator rights, so it starts elevated at logon.
+                    autoRunTask.Principal.RunLevel = TaskRunLevel.Highest;
                     // Registering under the same name replaces any existing autorun task.
                     ts.RootFolder.RegisterTaskDefinition(AutoRunTaskName, autoRunTask);
                 }
