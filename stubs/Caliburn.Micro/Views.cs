@@ -3,6 +3,7 @@
 // the application, with only the members and conventions that the project relies on.
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -185,7 +186,8 @@ namespace Caliburn.Micro
             if (!IsBound(element, target))
             {
                 BindingMode mode = property.CanWrite ? BindingMode.TwoWay : BindingMode.OneWay;
-                element.SetBinding(target, new Binding(element.Name) { Mode = target == ItemsControl.ItemsSourceProperty || converter != null ? BindingMode.OneWay : mode, Converter = converter });
+                // As in Caliburn, a model that implements IDataErrorInfo is asked for its errors.
+                element.SetBinding(target, new Binding(element.Name) { Mode = target == ItemsControl.ItemsSourceProperty || converter != null ? BindingMode.OneWay : mode, Converter = converter, ValidatesOnDataErrors = model is IDataErrorInfo });
             }
         }
 

@@ -313,6 +313,15 @@ namespace ZENSAVIK.UI.Views
 		private void Items_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
 			SettingsView.Close();
+
+			// A chosen tab goes through GoTo, which asks an edited screen first; when the screen
+			// stays, the selection goes back to it.
+			var viewModel = DataContext as MainViewModel;
+			if (viewModel != null && Items.SelectedItem != null && !ReferenceEquals(Items.SelectedItem, viewModel.ActiveItem))
+			{
+				viewModel.GoTo(Items.SelectedItem);
+				Items.SetCurrentValue(Selector.SelectedItemProperty, viewModel.ActiveItem);
+			}
 		}
 
 		private void MainView_OnClosing(object sender, CancelEventArgs e)
