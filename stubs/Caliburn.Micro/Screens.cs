@@ -24,9 +24,7 @@ namespace Caliburn.Micro
 
         public virtual void NotifyOfPropertyChange<TProperty>(Expression<Func<TProperty>> property)
         {
-            var body = property.Body as UnaryExpression;
-            var member = (MemberExpression)(body != null ? body.Operand : property.Body);
-            NotifyOfPropertyChange(member.Member.Name);
+            NotifyOfPropertyChange(((MemberExpression)property.Body).Member.Name);
         }
     }
 
@@ -42,7 +40,6 @@ namespace Caliburn.Micro
 
     public sealed class ActivationEventArgs : EventArgs
     {
-        public bool WasInitialized { get; set; }
     }
 
     public class Screen : PropertyChangedBase, IActivate, IDeactivate
@@ -104,8 +101,7 @@ namespace Caliburn.Micro
                 return;
             }
 
-            bool initialized = !_isInitialized;
-            if (initialized)
+            if (!_isInitialized)
             {
                 _isInitialized = true;
                 OnInitialize();
@@ -117,7 +113,7 @@ namespace Caliburn.Micro
             var handler = Activated;
             if (handler != null)
             {
-                handler(this, new ActivationEventArgs { WasInitialized = initialized });
+                handler(this, new ActivationEventArgs());
             }
         }
 
@@ -226,22 +222,11 @@ namespace Caliburn.Micro
     }
 
     /// <summary>
-    /// The container that the bootstrapper points at its own GetInstance, GetAllInstances and
-    /// BuildUp.
+    /// The container that the bootstrapper points at its own GetInstance.
     /// </summary>
     public static class IoC
     {
         public static Func<Type, string, object> GetInstance = (service, key) =>
-        {
-            throw new InvalidOperationException("IoC is not initialized.");
-        };
-
-        public static Func<Type, IEnumerable<object>> GetAllInstances = service =>
-        {
-            throw new InvalidOperationException("IoC is not initialized.");
-        };
-
-        public static Action<object> BuildUp = instance =>
         {
             throw new InvalidOperationException("IoC is not initialized.");
         };

@@ -192,7 +192,7 @@ namespace Caliburn.Micro
         }
 
         /// <summary>
-        /// SelectedItem follows Active, Selected or Current with the singular of the list's name.
+        /// SelectedItem follows Active with the singular of the list's name: Items, ActiveItem.
         /// </summary>
         private static void BindSelectedItem(object model, Selector selector)
         {
@@ -201,17 +201,10 @@ namespace Caliburn.Micro
                 return;
             }
 
-            string singular = selector.Name.EndsWith("ies")
-                ? selector.Name.Substring(0, selector.Name.Length - 3) + "y"
-                : selector.Name.TrimEnd('s');
-            foreach (string prefix in new[] { "Active", "Selected", "Current" })
+            PropertyInfo property = model.GetType().GetProperty("Active" + selector.Name.TrimEnd('s'));
+            if (property != null)
             {
-                PropertyInfo property = model.GetType().GetProperty(prefix + singular);
-                if (property != null)
-                {
-                    selector.SetBinding(Selector.SelectedItemProperty, new Binding(property.Name) { Mode = property.CanWrite ? BindingMode.TwoWay : BindingMode.OneWay });
-                    return;
-                }
+                selector.SetBinding(Selector.SelectedItemProperty, new Binding(property.Name) { Mode = property.CanWrite ? BindingMode.TwoWay : BindingMode.OneWay });
             }
         }
 
@@ -227,13 +220,7 @@ namespace Caliburn.Micro
         {
             public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
             {
-                if (value == null || value is string || value.GetType().IsValueType || value is UIElement)
-                {
-                    return value;
-                }
-
-                string viewName = value.GetType().FullName.Replace("ViewModel", "View");
-                if (viewName == value.GetType().FullName)
+                if (value == null || !value.GetType().FullName.Contains("ViewModel"))
                 {
                     return value;
                 }
@@ -258,13 +245,7 @@ namespace Caliburn.Micro
         /// </summary>
         public virtual bool? ShowDialog(object rootModel, object context = null, IDictionary<string, object> settings = null)
         {
-            UIElement view = ViewLocator.LocateForModel(rootModel);
-            Window window = view as Window ?? new Window
-            {
-                Content = view,
-                SizeToContent = SizeToContent.WidthAndHeight,
-                WindowStartupLocation = WindowStartupLocation.CenterOwner
-            };
+            var window = (Window)ViewLocator.LocateForModel(rootModel);
             ViewModelBinder.Bind(rootModel, window);
 
             if (settings != null)
@@ -299,21 +280,19 @@ namespace Caliburn.Micro
 
     public class Bootstrapper
     {
+        /// <summary>
+        /// Both programs pass true: the bootstrapper runs with the current Application.
+        /// </summary>
         public Bootstrapper(bool useApplication = true)
         {
-            if (useApplication)
+            Application = Application.Current;
+            Application.Startup += (sender, e) =>
             {
-                Application = Application.Current;
-                Application.Startup += (sender, e) =>
-                {
-                    Configure();
-                    IoC.GetInstance = GetInstance;
-                    IoC.GetAllInstances = GetAllInstances;
-                    IoC.BuildUp = BuildUp;
-                    OnStartup(sender, e);
-                };
-                Application.Exit += (sender, e) => OnExit(sender, e);
-            }
+                Configure();
+                IoC.GetInstance = GetInstance;
+                OnStartup(sender, e);
+            };
+            Application.Exit += (sender, e) => OnExit(sender, e);
         }
 
         protected Application Application { get; private set; }
@@ -331,7 +310,7 @@ namespace Caliburn.Micro
 
         protected virtual IEnumerable<object> GetAllInstances(Type service)
         {
-            return new[] { GetInstance(service, null) };
+            return Enumerable.Empty<object>();
         }
 
         protected virtual void BuildUp(object instance)
@@ -352,8 +331,7 @@ namespace Caliburn.Micro
         protected void DisplayRootViewFor(Type viewModelType)
         {
             object model = IoC.GetInstance(viewModelType, null);
-            UIElement view = ViewLocator.LocateForModel(model);
-            Window window = view as Window ?? new Window { Content = view };
+            var window = (Window)ViewLocator.LocateForModel(model);
             ViewModelBinder.Bind(model, window);
             Application.MainWindow = window;
             ShowWith(model, window);

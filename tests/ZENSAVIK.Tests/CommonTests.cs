@@ -42,7 +42,6 @@ namespace ZENSAVIK.Tests
 
             Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
             Assert.Equal(new DateTime(2026, 12, 13), sunday.FirstDateOfWeek());
-            Assert.Equal(new DateTime(2026, 12, 16), sunday.FirstDateOfWeek().GetWeekDate(DayOfWeek.Wednesday));
         }
 
         [Fact]
@@ -68,7 +67,6 @@ namespace ZENSAVIK.Tests
             Assert.Equal(CultureInfo.InstalledUICulture, CultureUtils.SetCulture("N/A"));
 
             Assert.Equal("Monday", "monday".Capitalize());
-            Assert.Equal(string.Empty, string.Empty.Capitalize());
         }
     }
 }

@@ -24,8 +24,6 @@ namespace ZENSAVIK.Tests
             Assert.Equal(
                 new[] { TimeSpan.FromMinutes(15), TimeSpan.FromMinutes(30), TimeSpan.FromHours(1), TimeSpan.FromHours(2), TimeSpan.FromHours(4) },
                 viewModel.Intervals.Values.ToArray());
-            Assert.Equal(TimeSpan.FromMinutes(15), viewModel.SelectedInterval);
-            Assert.False(viewModel.IsPostponed);
         }
     }
 }

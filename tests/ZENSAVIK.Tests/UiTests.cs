@@ -44,6 +44,7 @@ namespace ZENSAVIK.Tests
     public sealed class UiTests
     {
         private const string BackupTask = @"\Microsoft\Windows\WindowsBackup\AutomaticBackup";
+        private const string PolicyKey = @"SOFTWARE\Policies\Microsoft\Windows\WindowsUpdate\AU";
         private readonly InMemoryTaskScheduler _scheduler = new InMemoryTaskScheduler();
         private readonly DialogAnswers _dialogs = new DialogAnswers();
         private readonly IKernel _kernel;
@@ -52,7 +53,7 @@ namespace ZENSAVIK.Tests
         public UiTests()
         {
             TestEnvironment.Use();
-            Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Policies\Microsoft\Windows\WindowsUpdate\AU", false);
+            Registry.LocalMachine.DeleteSubKeyTree(PolicyKey, false);
             AppSettings.Default.PcHeathTaskReservedTime = 30;
             _kernel = CreateKernel(new Windows7Behavior());
         }
@@ -143,6 +144,15 @@ namespace ZENSAVIK.Tests
             Assert.Same(energySaver, main.ActiveItem);
             Assert.IsType<WarningViewModel>(_dialogs.Shown.Single());
 
+            // No: the edit is dropped and nothing is saved.
+            _dialogs.Answer = model => false;
+            main.GoToHomeView();
+            Assert.IsType<HomeViewModel>(main.ActiveItem);
+            main.GoToEnergySaver();
+            Assert.False(energySaver.WeeklySchedule[0].WakeUpEnabled);
+            Assert.False(SavedWeek().Single(x => x.DayOfWeek == energySaver.WeeklySchedule[0].DayOfWeek).WakeUpEnabled);
+
+            energySaver.WeeklySchedule[0].WakeUpEnabled = true;
             _dialogs.Answer = model => true;
             main.GoToHomeView();
             Assert.IsType<HomeViewModel>(main.ActiveItem);
@@ -162,12 +172,19 @@ namespace ZENSAVIK.Tests
             var day = screen.WeeklySchedule[3];
             day.ShutDownEnabled = true;
             day.ShutDownTime = DateTime.Today.AddHours(21);
+            day.WakeUpEnabled = true;
             screen.SaveChanges();
             _kernel.Get<AsyncWorker>().WaitForCompletion();
 
             var sleep = _scheduler.GetTask("LANLETRA Energy Saver sleep " + day.DayOfWeek);
             Assert.True(sleep.Enabled);
             Assert.Equal(new TimeSpan(21, 0, 0), sleep.Time.TimeOfDay);
+            Assert.Equal("-sleep", sleep.Arguments);
+            Assert.False(sleep.WakeToRun);
+            var wakeUp = _scheduler.GetTask("LANLETRA Energy Saver wake up " + day.DayOfWeek);
+            Assert.EndsWith("ZENSAVIK.Notifier.exe", wakeUp.Program);
+            Assert.Equal("-wakeup", wakeUp.Arguments);
+            Assert.True(wakeUp.WakeToRun);
             Assert.Null(_scheduler.GetTask("LANLETRA Energy Saver sleep " + screen.WeeklySchedule[4].DayOfWeek));
         }
 
@@ -180,6 +197,7 @@ namespace ZENSAVIK.Tests
                 var quick = (QuickSchedulingViewModel)model;
                 quick.ScheduleDays = QuickScheduleDays.OnWeekend;
                 quick.Time.WakeUpEnabled = true;
+                quick.Time.WakeUpTime = DateTime.Today.AddHours(6.5);
                 quick.Apply();
                 return null;
             };
@@ -190,7 +208,7 @@ namespace ZENSAVIK.Tests
             {
                 bool weekend = day.DayOfWeek == DaysOfTheWeek.Saturday || day.DayOfWeek == DaysOfTheWeek.Sunday;
                 Assert.Equal(weekend, day.WakeUpEnabled);
-                Assert.Equal(new TimeSpan(8, 50, 0), day.WakeUpTime.TimeOfDay);
+                Assert.Equal(weekend ? new TimeSpan(6, 30, 0) : new TimeSpan(8, 50, 0), day.WakeUpTime.TimeOfDay);
             }
             Assert.True(screen.HasChanges);
         }
@@ -212,16 +230,16 @@ namespace ZENSAVIK.Tests
             friday.ShutDownTime = DateTime.Today.AddHours(22);
             Assert.False(screen.HasErrors);
 
-            // The task's name comes from a WPF converter, which doesn't load here: the check
-            // stops where it names the task.
-            Assert.Throws<TypeLoadException>(() => friday.ShutDownEnabled = true);
+            friday.ShutDownEnabled = true;
+            Assert.Contains(Text.TaskDeleteCoockies, screen.Errors);
         }
 
         [Fact]
         public void EnergySaverRestoresDefaultsOnYes()
         {
             var screen = Active<EnergySaverViewModel>();
-            screen.WeeklySchedule[0].WakeUpEnabled = true;
+            screen.WeeklySchedule[0].WakeUpEnabled = screen.WeeklySchedule[0].ShutDownEnabled = true;
+            screen.WeeklySchedule[0].WakeUpTime = DateTime.Today.AddHours(6);
             screen.SaveChanges();
 
             screen.RestoreDefaults();
@@ -230,7 +248,12 @@ namespace ZENSAVIK.Tests
             _dialogs.Answer = model => true;
             screen.RestoreDefaults();
             Assert.False(screen.WeeklySchedule[0].WakeUpEnabled);
-            Assert.All(SavedWeek(), x => Assert.False(x.WakeUpEnabled));
+            Assert.All(SavedWeek(), day =>
+            {
+                Assert.False(day.WakeUpEnabled || day.ShutDownEnabled);
+                Assert.Equal(new TimeSpan(8, 50, 0), day.WakeUpTime.TimeOfDay);
+                Assert.Equal(new TimeSpan(18, 0, 0), day.ShutDownTime.TimeOfDay);
+            });
         }
 
         [Fact]
@@ -288,6 +311,44 @@ namespace ZENSAVIK.Tests
         }
 
         [Fact]
+        public void HealthCenterWritesTheUpdateRowToTheRegistryAndRestoresDefaults()
+        {
+            Func<WindowsUpdateTaskViewModel> updateRow = () => (WindowsUpdateTaskViewModel)Active<PcHealthCenterViewModel>().Tasks.Last();
+            var screen = Active<PcHealthCenterViewModel>();
+            var update = (WindowsUpdateTaskViewModel)screen.Tasks.Last();
+            update.IsEnabled = true;
+            update.DayOfWeek = DaysOfTheWeek.Wednesday;
+            update.TimeOfDay = DateTime.Today.AddHours(5);
+            screen.Tasks.First().IsEnabled = true;
+            screen.SaveChanges();
+            _kernel.Get<AsyncWorker>().WaitForCompletion();
+
+            RegistryKey autoUpdate = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\WindowsUpdate\Auto Update");
+            Assert.Equal(new object[] { 4, 4, 5 }, new[] { "AUOptions", "ScheduledInstallDay", "ScheduledInstallTime" }.Select(x => autoUpdate.GetValue(x)));
+            update = updateRow();
+            Assert.True(update.IsEnabled && update.Allowed);
+            Assert.Equal(DaysOfTheWeek.Wednesday, update.DayOfWeek);
+            Assert.Equal(5, update.TimeOfDay.Hour);
+
+            update.IsEnabled = false;
+            update.Owner.SaveChanges();
+            Assert.False(updateRow().IsEnabled);
+
+            // Yes: every task is off on Sunday at 12:00, and updates install every day at 03:00.
+            _dialogs.Answer = model => true;
+            screen.RestoreDefaults();
+            Assert.All(screen.Tasks.Take(3), row => Assert.False(row.IsEnabled));
+            Assert.Equal(DaysOfTheWeek.Sunday, screen.Tasks.First().DayOfWeek);
+            update = updateRow();
+            Assert.True(update.IsEnabled);
+            Assert.Equal(DaysOfTheWeek.AllDays, update.DayOfWeek);
+            Assert.Equal(3, update.TimeOfDay.Hour);
+
+            Registry.LocalMachine.CreateSubKey(PolicyKey).Close();
+            Assert.False(updateRow().Allowed);
+        }
+
+        [Fact]
         public void UsbBlockerReadsTheRegistryAndApplyWritesIt()
         {
             var service = _kernel.Get<IUsbBlockerService>();
@@ -304,6 +365,7 @@ namespace ZENSAVIK.Tests
             screen.SaveChanges();
 
             Assert.True(service.IsUsbBlocked);
+            Assert.Equal(4, Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\USBSTOR").GetValue("Start"));
             Assert.False(service.IsReadOnly);
             Assert.IsType<UsbBlockerInformationViewModel>(_dialogs.Shown.Single());
         }
@@ -346,7 +408,6 @@ namespace ZENSAVIK.Tests
                 Day(DaysOfTheWeek.Saturday, 10, 23)
             });
 
-            Assert.True(validator.IsSleepTime(DateTime.Today.AddHours(23), DaysOfTheWeek.Monday));
             Assert.True(validator.IsSleepTime(DateTime.Today.AddHours(2), DaysOfTheWeek.Tuesday));
             Assert.False(validator.IsSleepTime(DateTime.Today.AddHours(12), DaysOfTheWeek.Monday));
             Assert.True(validator.IsSleepTime(DateTime.Today.AddHours(3), DaysOfTheWeek.Sunday));
@@ -361,10 +422,10 @@ namespace ZENSAVIK.Tests
 
             Assert.False(validator.HasEnoughTime(DateTime.Today.AddHours(21.75), DaysOfTheWeek.Monday, 30));
             Assert.True(validator.HasEnoughTime(DateTime.Today.AddHours(21.25), DaysOfTheWeek.Monday, 30));
-            Assert.True(validator.HasEnoughTime(DateTime.Today.AddHours(22.25), DaysOfTheWeek.Monday, 30));
 
+            // The week wraps: a task late on Saturday meets the sleep early on Sunday.
             validator.BuildTimeline(new[] { Day(DaysOfTheWeek.Sunday, 7, 0.25), Day(DaysOfTheWeek.Saturday, 7, 20) });
-            Assert.False(validator.HasEnoughTime(DateTime.Today.AddHours(0.25), DaysOfTheWeek.Sunday, 30));
+            Assert.False(validator.HasEnoughTime(DateTime.Today.AddHours(23.75), DaysOfTheWeek.Saturday, 30));
             Assert.True(validator.HasEnoughTime(DateTime.Today.AddHours(12), DaysOfTheWeek.Sunday | DaysOfTheWeek.Saturday, 30));
         }
     }

@@ -308,7 +308,7 @@ namespace ZENSAVIK.UI.ViewModels
                                 str = new StringBuilder(ZENSAVIK.Common.Resources.Strings.Text.EnergySaverViewModel_UpdateAndValidate_The_following_tasks_conflict_with_this_schedule_);
                                 str.Append(Environment.NewLine);
                             }
-                            str.AppendLine(string.Format(ZENSAVIK.Common.Resources.Strings.Text.EnergySaverViewModel_UpdateAndValidate__TaskNameParagraph, GetTaskName(task.Type)));
+                            str.AppendLine(string.Format(ZENSAVIK.Common.Resources.Strings.Text.EnergySaverViewModel_UpdateAndValidate__TaskNameParagraph, task.Type.GetTypeName()));
                         }
                     }
                 }
@@ -320,15 +320,6 @@ namespace ZENSAVIK.UI.ViewModels
                 }
             }
             return res;
-        }
-
-        /// <summary>
-        /// Kept apart from UpdateAndValidate because the converter is a WPF type, which only WPF can
-        /// load.
-        /// </summary>
-        private static string GetTaskName(PcHealthSchedulerType type)
-        {
-            return TaskTypeToDescriptionConverter.GetTypeName(type);
         }
 
         /// <summary>
