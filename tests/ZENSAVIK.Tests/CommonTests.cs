@@ -39,6 +39,8 @@ namespace ZENSAVIK.Tests
 
             Thread.CurrentThread.CurrentCulture = new CultureInfo("en-GB");
             Assert.Equal(new DateTime(2026, 12, 7), sunday.FirstDateOfWeek());
+            Assert.Equal(new DateTime(2026, 12, 7), sunday.FirstDateOfWeek().GetWeekDate(DayOfWeek.Monday));
+            Assert.Equal(new DateTime(2026, 12, 13), sunday.FirstDateOfWeek().GetWeekDate(DayOfWeek.Sunday));
 
             Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
             Assert.Equal(new DateTime(2026, 12, 13), sunday.FirstDateOfWeek());

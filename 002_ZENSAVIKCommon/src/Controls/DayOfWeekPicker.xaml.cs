@@ -51,16 +51,33 @@ namespace ZENSAVIK.Common.Controls
 		{
 			InitializeComponent();
 
+			Loaded += OnLoaded;
 			Unloaded += OnUnloaded;
 
 			// To reflect culture localization changes in the writed days
             if (CultureResources.ResourceProvider != null) CultureResources.ResourceProvider.DataChanged += ResourceProviderOnDataChanged;
 		}
 
+		/// <summary>
+		/// A load after an unload follows the culture again, since OnUnloaded dropped both
+		/// subscriptions; removing first keeps a single one.
+		/// </summary>
+		private void OnLoaded(object sender, RoutedEventArgs e)
+		{
+			Unloaded -= OnUnloaded;
+			Unloaded += OnUnloaded;
+
+			if (CultureResources.ResourceProvider != null)
+			{
+				CultureResources.ResourceProvider.DataChanged -= ResourceProviderOnDataChanged;
+				CultureResources.ResourceProvider.DataChanged += ResourceProviderOnDataChanged;
+			}
+		}
+
 		private void OnUnloaded(object sender, RoutedEventArgs e)
 		{
-			// The handler detaches itself. The culture subscription made in the constructor is
-			// dropped at the first unload and is not renewed on a later load.
+			// The handler detaches itself and drops the culture subscription; OnLoaded renews
+			// both on a later load.
 			Unloaded -= OnUnloaded;
 
 			if (CultureResources.ResourceProvider != null) CultureResources.ResourceProvider.DataChanged -= ResourceProviderOnDataChanged;

@@ -174,7 +174,7 @@ namespace ZENSAVIK.Common.Controls
                 //set min/max values for 24h format
                 var hourRules = (TimeNumbersDomainRules)this.HourInput.Rules;
                 hourRules.MinValue = "0";
-                hourRules.MaxValue = "24";
+                hourRules.MaxValue = "23";
             }
             else
             {
@@ -187,8 +187,11 @@ namespace ZENSAVIK.Common.Controls
                 hourRules.MaxValue = "12";
             }
 
-            //refresh the time texts
-            this.ShowTime(this.Time);
+            //refresh the time texts; with no time set the placeholder stays
+            if (this.Time != default(DateTime))
+            {
+                this.ShowTime(this.Time);
+            }
         }
 
         #region Events
@@ -234,8 +237,9 @@ namespace ZENSAVIK.Common.Controls
             }
             else
             {
-                // For example, 14:05 gives "02:05 PM", which splits into "02", "05" and "PM".
-                string time = curentTime.ToString(TimeFormat);
+                // For example, 14:05 gives "02:05 PM", which splits into "02", "05" and "PM". The
+                // UI culture's designators are used, as in AmPm and ApplyValuesAndClose.
+                string time = curentTime.ToString(TimeFormat, GetDateTimeFormatInfo());
                 var parts = time.Split(new[] { ':', ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 this.HourInput.Value = parts[0];
                 this.MinuteInput.Value = parts[1];
@@ -312,12 +316,11 @@ namespace ZENSAVIK.Common.Controls
 
             if (!Is24Hour)
             {
-                // For example, 2, 30 and "PM" give "02:30 PM", which is 14:30. With no date in the
-                // pattern, ParseExact takes the current date, so the previous date part of Time is
-                // not carried over here.
+                // For example, 2, 30 and "PM" give "02:30 PM", which is 14:30. Only its hour and
+                // minute are taken, so Time keeps its date, as in the 24-hour branch.
                 var stringValue = string.Format("{0:D2}:{1:D2} {2}", hour, min, this.AmPmInput.Value);
                 var time = DateTime.ParseExact(stringValue, TimeFormat, GetDateTimeFormatInfo());
-                this.Time = time;
+                this.Time = this.Time.ChangeTime(time.Hour, time.Minute);
             }
             else
             {
@@ -357,11 +360,20 @@ namespace ZENSAVIK.Common.Controls
         }
 
         /// <summary>
-        /// Replaces the "24" set for 24-hour mode with the last entry in Hours: "23" for 24-hour,
-        /// "12" for 12-hour.
+        /// Sets the hour maximum to the last entry in Hours: "23" for 24-hour, "12" for 12-hour.
+        /// A load after an unload also follows the culture again, since OnUnloaded dropped both
+        /// subscriptions; removing first keeps a single one.
         /// </summary>
         private void TimePicker_OnLoaded(object sender, RoutedEventArgs e)
         {
+            this.Unloaded -= this.OnUnloaded;
+            this.Unloaded += this.OnUnloaded;
+            if (WPF.Localization.CultureResources.ResourceProvider != null)
+            {
+                WPF.Localization.CultureResources.ResourceProvider.DataChanged -= this.ResourceProviderOnDataChanged;
+                WPF.Localization.CultureResources.ResourceProvider.DataChanged += this.ResourceProviderOnDataChanged;
+            }
+
             //max value for hour input is last item in values list which can time zone size,
             //in this time we have list values ready, so set max from last value
             var hourRule = this.HourInput.Rules as TimeNumbersDomainRules;

@@ -51,9 +51,15 @@ namespace ZENSAVIK.Common.Extensions
         /// <returns>Date of the specified day corresponding to the starting week.</returns>
         public static DateTime GetWeekDate(this DateTime startOfWeek, DayOfWeek dayOfWeek)
         {
-            // The offset is the raw enum value counted from startOfWeek, with Sunday 0 through
-            // Saturday 6.
-            return startOfWeek.AddDays((int)dayOfWeek);
+            // The offset counts the days from startOfWeek's own weekday, so with a Monday start
+            // Monday gives 0 and Sunday gives 6.
+            int diff = dayOfWeek - startOfWeek.DayOfWeek;
+            if (diff < 0)
+            {
+                diff += 7;
+            }
+
+            return startOfWeek.AddDays(diff);
         }
 
         /// <summary>
