@@ -197,6 +197,8 @@ namespace ZENSAVIK.Notifier
                     entry.Source == "Microsoft-Windows-Power-Troubleshooter" &&
                     entry.InstanceId == 1 &&
                     (now - entry.TimeWritten) < TimeSpan.FromMinutes(3)).FirstOrDefault();
+            // The entry found is only tested for null, so the log's handle is released at once.
+            eventLog.Dispose();
 
             if (wakeUpEvent != null)
             {

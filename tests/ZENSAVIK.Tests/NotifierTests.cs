@@ -1,7 +1,10 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
+using System.Windows.Threading;
+using Caliburn.Micro;
 using TaskSchedulerStandIn;
 using Xunit;
 using ZENSAVIK.Common;
@@ -13,7 +16,7 @@ namespace ZENSAVIK.Tests
     public sealed class NotifierTests : CultureRestoringTests
     {
         [Fact]
-        public void CountdownSpeaksTheLanguageSavedInSettings()
+        public void CountdownSpeaksTheLanguageSavedInSettingsAndEndsWhenClosed()
         {
             // What the UI's Settings screen saves, the Notifier reads from the shared file.
             new AppSettings { CurrentLanguage = "de" }.Save();
@@ -24,6 +27,13 @@ namespace ZENSAVIK.Tests
             Assert.Equal(
                 new[] { TimeSpan.FromMinutes(15), TimeSpan.FromMinutes(30), TimeSpan.FromHours(1), TimeSpan.FromHours(2), TimeSpan.FromHours(4) },
                 viewModel.Intervals.Values.ToArray());
+
+            // The countdown's timer, which the view's loading starts, stops when the window closes.
+            var timer = new DispatcherTimer();
+            timer.Start();
+            typeof(NotificationViewModel).GetField("_timer", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(viewModel, timer);
+            ((IDeactivate)viewModel).Deactivate(true);
+            Assert.False(timer.IsEnabled);
         }
     }
 }

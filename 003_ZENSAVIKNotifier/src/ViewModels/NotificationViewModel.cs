@@ -145,6 +145,19 @@ namespace ZENSAVIK.Notifier.ViewModels
 
             _timer.Start();
         }
+
+        /// <summary>
+        /// However the dialog closes, the countdown ends with it, so it can't put the computer to
+        /// sleep afterwards.
+        /// </summary>
+        protected override void OnDeactivate(bool close)
+        {
+            if (close)
+            {
+                _timer.Stop();
+            }
+            base.OnDeactivate(close);
+        }
         
 
         public void Postpone()
@@ -159,6 +172,8 @@ namespace ZENSAVIK.Notifier.ViewModels
         public void RunNow()
         {
             Logger.Trace("RunNow SleepMode");
+            // Stopped first, so the countdown can't reach zero and run it a second time.
+            _timer.Stop();
             OnTimerOver();
         }
 
@@ -172,11 +187,10 @@ namespace ZENSAVIK.Notifier.ViewModels
                 // hibernate false requests sleep; force suspends at once, and wake events stay
                 // enabled so that the wake-up tasks can wake the computer.
                 var result = NativeMethods.SetSuspendState(hibernate, force, false);
-                // Read right after the call; any nonzero code is logged as a failed suspend.
-                var error = Marshal.GetLastWin32Error();
-                if (error != 0)
+                // The return value tells whether the suspend failed; the last error then says why.
+                if (!result)
                 {
-                    Logger.Error("Cannot put computer into sleep. Error: {0}.", error);
+                    Logger.Error("Cannot put computer into sleep. Error: {0}.", Marshal.GetLastWin32Error());
                 }
                 else
                 {

@@ -43,6 +43,8 @@ namespace ZENSAVIK.Notifier.Views
             _notifyIcon.ContextMenuStrip = CreateNotifyIconContextMenu();
             _notifyIcon.BalloonTipClicked += OnBalloonTipClicked;
             _notifyIcon.BalloonTipClosed += OnBalloonTipClosed;
+            // Each way out closes the window, which takes the icon out of the tray.
+            Closed += (sender, args) => _notifyIcon.Dispose();
             _notifyIcon.Visible = true;
             // The 500 ms timeout is a request; Windows applies its own limits.
             _notifyIcon.ShowBalloonTip(500, ProductInfo.ProductName, Strings.Text.WakeUpBalloonTooltipText,
