@@ -367,7 +367,10 @@ namespace ZENSAVIK.Tests
             Assert.True(service.IsUsbBlocked);
             Assert.Equal(4, Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\USBSTOR").GetValue("Start"));
             Assert.False(service.IsReadOnly);
-            Assert.IsType<UsbBlockerInformationViewModel>(_dialogs.Shown.Single());
+            var information = Assert.IsType<UsbBlockerInformationViewModel>(_dialogs.Shown.Single());
+
+            // The safe-removal dialog can't start here, as when the user declines its elevation.
+            information.EjectUsb();
         }
 
         [Fact]

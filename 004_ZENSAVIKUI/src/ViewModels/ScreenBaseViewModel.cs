@@ -35,6 +35,23 @@ namespace ZENSAVIK.UI.ViewModels
             }
         }
 
+        /// <summary>
+        /// A closed screen stops following the culture, so the provider no longer holds it.
+        /// </summary>
+        protected override void OnDeactivate(bool close)
+        {
+            if (close && CultureResources.IsAvailable)
+            {
+                StopFollowingCultureChanges();
+            }
+            base.OnDeactivate(close);
+        }
+
+        private void StopFollowingCultureChanges()
+        {
+            CultureResources.ResourceProvider.DataChanged -= ResourceProviderOnDataChanged;
+        }
+
         protected override string LocalizableName
         {
             get { return DisplayNameText; }

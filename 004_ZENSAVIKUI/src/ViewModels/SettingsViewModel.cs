@@ -135,13 +135,13 @@ namespace ZENSAVIK.UI.ViewModels
 
         protected override void OnSaveChanges()
         {
-            // Changes are marked as saved before applying them, so a failure in the steps below
-            // leaves the panel without pending changes.
-            SetNoChanges();
             ApplyStartWithWindowsValue();
             AppSettings.Default.HideWhenMinimized = HideWhenMinimized;
             AppSettings.Default.CurrentLanguage = CurrentLanguage;
             AppSettings.Default.Save();
+            // Changes are marked as saved only once they are applied, so a failure in the steps
+            // above keeps them pending.
+            SetNoChanges();
 
             // The culture is taken from the setting just saved, then applied to the resources so
             // the open screens relocalize.

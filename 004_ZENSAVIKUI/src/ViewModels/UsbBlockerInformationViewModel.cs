@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Diagnostics;
 using Caliburn.Micro;
 
@@ -16,7 +17,15 @@ namespace ZENSAVIK.UI.ViewModels
                            Verb = "runas",
                            Arguments = "shell32.dll,Control_RunDLL hotplug.dll"
                        };
-            Process.Start(info);
+            try
+            {
+                Process.Start(info);
+            }
+            catch (Win32Exception)
+            {
+                // The start fails when the user declines the elevation prompt; the dialog still
+                // closes.
+            }
             TryClose();
         }
     }

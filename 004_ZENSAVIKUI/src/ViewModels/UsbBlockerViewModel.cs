@@ -199,12 +199,14 @@ namespace ZENSAVIK.UI.ViewModels
             else
             {
                 IsBusy = true;
+                // Taken here on the UI thread, so that IsBusy is reset there.
+                Dispatcher dispatcher = Dispatcher.CurrentDispatcher;
 
                 ThreadPool.QueueUserWorkItem(_ =>
                     {
                         _usbBlockerService.Reconnect();
 
-                        Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Normal, new Action(() => 
+                        dispatcher.Invoke(DispatcherPriority.Normal, new Action(() => 
                         { 
                             IsBusy = false;
                         }));

@@ -157,8 +157,11 @@ namespace ZENSAVIK.UI.Views
 			// Without the icon resource the tray icon still becomes visible, but it has no image.
 			if (iconResource != null)
 			{
-				var stream = iconResource.Stream;
-				_notifyIcon.Icon = new Icon(stream);
+				// The icon keeps its own copy of the data, so the stream is closed at once.
+				using (var stream = iconResource.Stream)
+				{
+					_notifyIcon.Icon = new Icon(stream);
+				}
 			}
 			else
 			{
@@ -211,7 +214,12 @@ namespace ZENSAVIK.UI.Views
 			if (_notifyIcon != null)
 			{
 				_notifyIcon.Visible = false;
+				Icon icon = _notifyIcon.Icon;
 				_notifyIcon.Icon = null;
+				if (icon != null)
+				{
+					icon.Dispose();
+				}
 				_notifyIcon.Dispose();
 				_notifyIcon = null;
 			}
@@ -400,6 +408,9 @@ namespace ZENSAVIK.UI.Views
 
 		private void BringToFront()
 		{
+			// A window hidden to the tray is shown again, and its tray icon goes.
+			ShowMainWindow();
+
 			if (WindowState == WindowState.Minimized)
 			{
 				WindowState = WindowState.Normal;

@@ -50,12 +50,12 @@ namespace ZENSAVIK.UI.Views
         }
 
         /// <summary>
-        /// Fires on both show and hide, and when an ancestor's visibility changes. Only the visible
-        /// case activates the screen.
+        /// Fires on both show and hide, and when an ancestor's visibility changes. Only becoming
+        /// visible activates the screen.
         /// </summary>
         private void UserControl_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            if (Visibility == Visibility.Visible)
+            if ((bool)e.NewValue)
             {
                 if (DataContext is IActivate activate)
                 {

@@ -46,11 +46,19 @@ namespace ZENSAVIK.UI.Views
         private void SetResultAndClose(bool? result)
         {
             // Setting DialogResult throws unless the window was shown with ShowDialog, so a
-            // modeless window is not closed here.
+            // modeless window is not closed here. The thread is also modal while another window
+            // shows as a dialog, which the exception then tells.
             if (this.IsLoaded && ComponentDispatcher.IsThreadModal)
             {
-                this.DialogResult = result;
-                this.Close();
+                try
+                {
+                    this.DialogResult = result;
+                    this.Close();
+                }
+                catch (System.InvalidOperationException)
+                {
+                    // Shown modeless: the window stays open.
+                }
             }
             // The view model gets the result either way; null means the X button was used.
             if (this.DataContext is WarningViewModel viewModel)

@@ -14,6 +14,7 @@ namespace ZENSAVIK.UI.Views {
     {
         private readonly DispatcherTimer _timer;
         private bool _mouseInside;
+        private int _mouseEnterCount;
 
         public WindowsUpdateTaskView()
         {
@@ -64,18 +65,23 @@ namespace ZENSAVIK.UI.Views {
         {
             TextScroller.ScrollToTop();
             _mouseInside = true;
+            int mouseEnter = ++_mouseEnterCount;
 
 
 
             // Scrolling starts only if the pointer is still inside after Delay, 500 ms by default;
-            // a quick pass over the text does not start it.
+            // a quick pass over the text does not start it. The check runs on the UI thread, and
+            // only for the latest entry.
             System.Threading.ThreadPool.QueueUserWorkItem(_ =>
             {
                 System.Threading.Thread.Sleep(Delay);
-                if (_mouseInside)
+                Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    _timer.Start();
-                }
+                    if (_mouseInside && mouseEnter == _mouseEnterCount)
+                    {
+                        _timer.Start();
+                    }
+                }));
             });
         }
     }

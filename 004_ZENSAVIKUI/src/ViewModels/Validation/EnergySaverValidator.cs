@@ -69,9 +69,9 @@ namespace ZENSAVIK.UI.ViewModels.Validation
             }
 
             // TimeFrame is a struct, so tail is a copy; shifting it by one week (10080 minutes)
-            // leaves the first frame untouched. It lets a task late in the week see the first
-            // shutdown of the next week.
-            TimeFrame tail = _timeLine.First();
+            // leaves the first shutdown untouched. It lets a task late in the week see the first
+            // shutdown of the next week, even when a wake-up comes first.
+            TimeFrame tail = _timeLine.First(x => !x.IsWakeup);
             tail.Time += 60*24*7;
             _timeLine.Add(tail);
 
