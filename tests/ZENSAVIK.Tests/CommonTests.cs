@@ -53,7 +53,7 @@ namespace ZENSAVIK.Tests
 
             Assert.Equal(DaysOfTheWeek.Wednesday, time.ToDaysOfTheWeek());
             Assert.Equal(DaysOfTheWeek.Saturday, DateTimeExtensions.ToDaysOfTheWeek(DayOfWeek.Saturday));
-            Assert.Equal(new DateTime(2026, 12, 9, 9, 30, 20), time.ToQuarterMunites());
+            Assert.Equal(new DateTime(2026, 12, 9, 9, 30, 20), time.ToQuarterMinutes());
             Assert.Equal(new DateTime(2026, 1, 2, 9, 44, 20), time.ChangeDate(new DateTime(2026, 1, 2, 23, 0, 0)));
             Assert.Equal(new DateTime(2026, 12, 9, 18, 5, 0), time.ChangeTime(18, 5));
         }

@@ -140,7 +140,7 @@ namespace ZENSAVIK.Common.Extensions
         /// </summary>
         /// <param name="this">DateTime to round.</param>
         /// <returns>The same date and hour but rounded minutes to quarters.</returns>
-        public static DateTime ToQuarterMunites(this DateTime @this)
+        public static DateTime ToQuarterMinutes(this DateTime @this)
         {
             // Integer division truncates, so minutes always round down: 44 becomes 30 and 59
             // becomes 45. Seconds are kept.

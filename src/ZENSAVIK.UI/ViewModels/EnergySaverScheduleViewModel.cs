@@ -134,7 +134,7 @@ namespace ZENSAVIK.UI.ViewModels
                             ShowCancelButton = false
                         });
                         // For example, a wake-up time of 07:00 moves the shutdown to 06:45.
-                        ShutDownTime = WakeUpTime.ToQuarterMunites().AddMinutes(-15);
+                        ShutDownTime = WakeUpTime.ToQuarterMinutes().AddMinutes(-15);
                     }));
                 }
 
