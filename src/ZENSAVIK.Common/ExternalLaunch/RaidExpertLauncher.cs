@@ -10,7 +10,7 @@ namespace ZENSAVIK.Common.ExternalLaunch
     {
         private const string RaidXpertRegistryPath = "SOFTWARE\\LANLETRA\\LANLETRA-RAID";
         private const string RaidXpertRegistryPath64 = "SOFTWARE\\Wow6432Node\\LANLETRA\\LANLETRA-RAID";
-        private const string RaidXpertPridezoName = "rc_cgi";
+        private const string RaidXpertServiceName = "rc_cgi";
         private const string RaidXpertExecPath = "http://localhost:25902/RAIDXpert2/login.php";
         private const string RaidXpertInternetPath = "http://vendor.example/pro";
 
@@ -55,7 +55,7 @@ namespace ZENSAVIK.Common.ExternalLaunch
                     ServiceController[] services = ServiceController.GetServices();
                     // Any installed service with this exact name counts, whatever its current
                     // status.
-                    return services.Any(service => service.ServiceName == RaidXpertPridezoName);
+                    return services.Any(service => service.ServiceName == RaidXpertServiceName);
                 }
                 catch (Exception)
                 {
