@@ -29,9 +29,9 @@ namespace ZENSAVIK.UI
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
 
         /// <summary>
-        /// The main form
+        /// The localization test form
         /// </summary>
-        private Form1 _controller;
+        private LocalizationTestForm _localizationTestForm;
 
         /// <summary>
         /// Ninject ioc kernel instance;
@@ -87,14 +87,14 @@ namespace ZENSAVIK.UI
                     .InSingletonScope();
 
             // Left without a scope, so the factory runs on each resolve; in localization test mode
-            // the cached _controller still makes every resolve return the same Form1.
+            // the cached _localizationTestForm still makes every resolve return the same form.
             _kernel.Bind<IWindowsUpdateService>()
-                    .ToMethod(CreateController1);
+                    .ToMethod(CreateWindowsUpdateService);
 
-            // Shares the single Form1 with the update binding in test mode, so one form stands in
-            // for both services.
+            // Shares the single LocalizationTestForm with the update binding in test mode, so one
+            // form stands in for both services.
             _kernel.Bind<IBackupRecoverService>()
-                    .ToMethod(CreateController2);
+                    .ToMethod(CreateBackupRecoverService);
 
             _kernel.Bind<IEnergySaverService>()
                    .ToMethod(CreateEnergySaver)
@@ -111,19 +111,19 @@ namespace ZENSAVIK.UI
             Logger.Trace("Ninject kernel configured.");
         }
 
-        private IWindowsUpdateService CreateController1(IContext arg)
+        private IWindowsUpdateService CreateWindowsUpdateService(IContext arg)
         {
-            // In test mode Form1 is created lazily on first request and reused after that;
-            // otherwise the concrete WindowsUpdateService comes from the container.
+            // In test mode LocalizationTestForm is created lazily on first request and reused after
+            // that; otherwise the concrete WindowsUpdateService comes from the container.
             return IsLocalizationTestMode()
-                ? _controller ?? (_controller = new Form1())
+                ? _localizationTestForm ?? (_localizationTestForm = new LocalizationTestForm())
                 : IoC.Get<WindowsUpdateService>();
         }
 
-        private IBackupRecoverService CreateController2(IContext arg)
+        private IBackupRecoverService CreateBackupRecoverService(IContext arg)
         {
             return IsLocalizationTestMode()
-                ? _controller ?? (_controller = new Form1())
+                ? _localizationTestForm ?? (_localizationTestForm = new LocalizationTestForm())
                 : IoC.Get<WindowsBackupService>();
         }
 
@@ -135,7 +135,7 @@ namespace ZENSAVIK.UI
         private IPCHealthCenterService CreatePCHealthCenter(IContext arg)
         {
             // The service takes the update service as resolved through the kernel, so in test mode
-            // it gets Form1.
+            // it gets LocalizationTestForm.
             var service = new PcHealthCenterService(
                     arg.Kernel.Get<ITaskSchedulerWrapper>(),
                     arg.Kernel.Get<IWindowsUpdateService>());

@@ -10,7 +10,7 @@ namespace ZENSAVIK.UI.Controls
     /// backup services, so that a tester can bring up every variant of the screens by ticking what
     /// those services report.
     /// </summary>
-    public sealed class Form1 : Form, IWindowsUpdateService, IBackupRecoverService
+    public sealed class LocalizationTestForm : Form, IWindowsUpdateService, IBackupRecoverService
     {
         private readonly CheckBox _backupConfigured = new CheckBox { Text = "Backup configured", AutoSize = true, Checked = true };
         private readonly CheckBox _updateAllowed = new CheckBox { Text = "Windows Update allowed", AutoSize = true, Checked = true };
@@ -22,7 +22,7 @@ namespace ZENSAVIK.UI.Controls
             TimeOfDay = DateTime.Today.AddHours(3)
         };
 
-        public Form1()
+        public LocalizationTestForm()
         {
             Text = "Localization test";
             TopMost = true;
