@@ -49,14 +49,10 @@ namespace ZENSAVIK.UI.ViewModels
             _viewModel.GoToUsbLocker();
         }
 
-        /// <summary>
-        /// The button name and the MainViewModel method differ in case; both refer to the data
-        /// backup screen.
-        /// </summary>
         public void GoToDataBackup()
         {
-            Logger.Trace("GoToDataBackUp button pressed");
-            _viewModel.GoToDataBackUp();
+            Logger.Trace("GoToDataBackup button pressed");
+            _viewModel.GoToDataBackup();
         }
 
         public void GoToPcHealthCenter()

@@ -173,9 +173,9 @@ namespace ZENSAVIK.UI.ViewModels
         }
 
         /// <summary>
-        /// Activates DataBackUpView screen.
+        /// Activates DataBackupView screen.
         /// </summary>
-        public void GoToDataBackUp()
+        public void GoToDataBackup()
         {
             GoTo(DataBackupViewModel);
         }
