@@ -188,7 +188,7 @@ namespace ZENSAVIK.Notifier
         /// Polled every 15 seconds in -wakeup mode. A Power-Troubleshooter entry with instance 1
         /// written in the last 3 minutes cancels the exit timer and shows the balloon once.
         /// </summary>
-        private static void IsWokeup()
+        private static void CheckForWakeUp()
         {
             var eventLog = new EventLog("System");
             var now = DateTime.Now;
@@ -246,7 +246,7 @@ namespace ZENSAVIK.Notifier
                     _checkEventLog = new DispatcherTimer {Interval = TimeSpan.FromSeconds(15)};
                     _checkEventLog.Tick += (o, args) =>
                     {
-                        IsWokeup();
+                        CheckForWakeUp();
                     };
 
                     _checkEventLog.Start();
