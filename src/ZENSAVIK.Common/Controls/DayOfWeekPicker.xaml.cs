@@ -102,11 +102,11 @@ namespace ZENSAVIK.Common.Controls
 
 		private static void DaysChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			var dateTimePicker = d as DayOfWeekPicker;
-			if (dateTimePicker != null)
+			var dayOfWeekPicker = d as DayOfWeekPicker;
+			if (dayOfWeekPicker != null)
 			{
 				var newValue = (DaysOfTheWeek)e.NewValue;
-				dateTimePicker.ShowDays(newValue);
+				dayOfWeekPicker.ShowDays(newValue);
 			}
 		}
 
@@ -167,9 +167,9 @@ namespace ZENSAVIK.Common.Controls
 			DaysSelector.ChangedState += ChangedState;
 		}
 
-		private void ChangedState(bool b)
+		private void ChangedState(bool anyDaySelected)
 		{
-			ButtonAccept.IsEnabled = b;
+			ButtonAccept.IsEnabled = anyDaySelected;
 		}
 
 		private void InputPopup_OnClosed(object sender, EventArgs e)

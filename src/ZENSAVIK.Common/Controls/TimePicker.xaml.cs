@@ -229,17 +229,17 @@ namespace ZENSAVIK.Common.Controls
 
         private void UpdatePopupValues()
         {
-            var curentTime = this.Time;
+            var currentTime = this.Time;
             if (Is24Hour)
             {
-                this.HourInput.Value = curentTime.Hour.ToString();
-                this.MinuteInput.Value = curentTime.Minute.ToString();
+                this.HourInput.Value = currentTime.Hour.ToString();
+                this.MinuteInput.Value = currentTime.Minute.ToString();
             }
             else
             {
                 // For example, 14:05 gives "02:05 PM", which splits into "02", "05" and "PM". The
                 // UI culture's designators are used, as in AmPm and ApplyValuesAndClose.
-                string time = curentTime.ToString(TimeFormat, GetDateTimeFormatInfo());
+                string time = currentTime.ToString(TimeFormat, GetDateTimeFormatInfo());
                 var parts = time.Split(new[] { ':', ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 this.HourInput.Value = parts[0];
                 this.MinuteInput.Value = parts[1];
@@ -311,20 +311,20 @@ namespace ZENSAVIK.Common.Controls
         {
             // Both selector values must be numeric text, or int.Parse throws.
             var hour = int.Parse(this.HourInput.Value);
-            var min = int.Parse(this.MinuteInput.Value);
+            var minute = int.Parse(this.MinuteInput.Value);
 
 
             if (!Is24Hour)
             {
                 // For example, 2, 30 and "PM" give "02:30 PM", which is 14:30. Only its hour and
                 // minute are taken, so Time keeps its date, as in the 24-hour branch.
-                var stringValue = string.Format("{0:D2}:{1:D2} {2}", hour, min, this.AmPmInput.Value);
+                var stringValue = string.Format("{0:D2}:{1:D2} {2}", hour, minute, this.AmPmInput.Value);
                 var time = DateTime.ParseExact(stringValue, TimeFormat, GetDateTimeFormatInfo());
                 this.Time = this.Time.ChangeTime(time.Hour, time.Minute);
             }
             else
             {
-                Time = Time.ChangeTime(hour, min);
+                Time = Time.ChangeTime(hour, minute);
             }
             this.CloseAndRestoreFocus();
         }

@@ -24,11 +24,11 @@ namespace ZENSAVIK.Notifier.Views
         public WakeUpNotificationView()
         {
             InitializeComponent();
-            var iconUri = System.Windows.Application.GetResourceStream(new Uri(@"pack://application:,,,/ZENSAVIK.UI;component/LANLETRA Control Center Pro.ico"));
+            var iconResource = System.Windows.Application.GetResourceStream(new Uri(@"pack://application:,,,/ZENSAVIK.UI;component/LANLETRA Control Center Pro.ico"));
             // A missing icon is only logged; the tray icon is still set up without an image.
-            if (iconUri != null)
+            if (iconResource != null)
             {
-                var stream = iconUri.Stream;
+                var stream = iconResource.Stream;
 
                 _notifyIcon.Icon = new System.Drawing.Icon(stream);
             }

@@ -88,19 +88,19 @@ namespace ZENSAVIK.UI.Views
 
 		private ContextMenuStrip CreateNotifyIconContextMenu()
 		{
-			var res = new ContextMenuStrip();
+			var menu = new ContextMenuStrip();
 			// The menu is rebuilt on every opening so the item texts follow the current culture;
 			// the Open and Exit handlers depend on this order of items.
-			res.Opening += (o, e) =>
+			menu.Opening += (o, e) =>
 			{
-				res.Items.Clear();
-				res.Items.Add(ZENSAVIK.Common.Resources.Strings.Text.NotifyMenuStripOpen);
-				res.Items.Add(ZENSAVIK.Common.Resources.Strings.Text.NotifyMenuStripExit);
-				res.Items[0].Click += OpenAppOnClick;
-				res.Items[1].Click += ExitAppOnClick;
+				menu.Items.Clear();
+				menu.Items.Add(ZENSAVIK.Common.Resources.Strings.Text.NotifyMenuStripOpen);
+				menu.Items.Add(ZENSAVIK.Common.Resources.Strings.Text.NotifyMenuStripExit);
+				menu.Items[0].Click += OpenAppOnClick;
+				menu.Items[1].Click += ExitAppOnClick;
 			};
 
-			return res;
+			return menu;
 		}
 
 		private void OpenAppOnClick(object sender, EventArgs eventArgs)

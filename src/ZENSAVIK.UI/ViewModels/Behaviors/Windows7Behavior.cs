@@ -28,7 +28,7 @@ namespace ZENSAVIK.UI.ViewModels.Behaviors
         {
             Validator.NotNull(pcTask, "pcTask");
 
-            PcHealthCenterTaskViewModel vm = null;
+            PcHealthCenterTaskViewModel viewModel = null;
             switch (pcTask.Type)
             {
                 case PcHealthSchedulerType.DataBackupRestore:
@@ -36,7 +36,7 @@ namespace ZENSAVIK.UI.ViewModels.Behaviors
                     // otherwise null is returned and the caller must handle it.
                     if (IoC.Get<IBackupRecoverService>().IsConfigured)
                     {
-                        vm = new PcHealthCenterTaskViewModel(pcTask);
+                        viewModel = new PcHealthCenterTaskViewModel(pcTask);
                     }
 
                     break;
@@ -44,14 +44,14 @@ namespace ZENSAVIK.UI.ViewModels.Behaviors
                 case PcHealthSchedulerType.WindowsUpdate:
                     // The cast assumes every WindowsUpdate task is a
                     // WindowsUpdatePcHealthCenterTask and throws InvalidCastException otherwise.
-                    vm = new WindowsUpdateTaskViewModel((WindowsUpdatePcHealthCenterTask)pcTask);
+                    viewModel = new WindowsUpdateTaskViewModel((WindowsUpdatePcHealthCenterTask)pcTask);
                     break;
 
                 default:
-                    vm = new PcHealthCenterTaskViewModel(pcTask);
+                    viewModel = new PcHealthCenterTaskViewModel(pcTask);
                     break;
             }
-            return vm;
+            return viewModel;
         }
 
         /// <summary>

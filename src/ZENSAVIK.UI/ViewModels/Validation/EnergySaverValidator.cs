@@ -113,10 +113,10 @@ namespace ZENSAVIK.UI.ViewModels.Validation
             for (int i = 0; i < 7; i++)
             {
                 // Checks the seven single-day bits in turn and stops at the first day that fails.
-                var c = (DaysOfTheWeek)(1 << i);
-                if ((day & c) == c)
+                var singleDay = (DaysOfTheWeek)(1 << i);
+                if ((day & singleDay) == singleDay)
                 {
-                    if (!callback(c))
+                    if (!callback(singleDay))
                     {
                         result = false;
                         break;
