@@ -213,8 +213,7 @@ namespace ZENSAVIK.Common.Controls
 
         private static DateTimeFormatInfo GetDateTimeFormatInfo()
         {
-            DateTimeFormatInfo info = Thread.CurrentThread.CurrentUICulture.DateTimeFormat;
-            return info;
+            return Thread.CurrentThread.CurrentUICulture.DateTimeFormat;
         }
 
         private static void TimeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -96,8 +96,7 @@ namespace ZENSAVIK.Common.Extensions
         public static DateTime ChangeTime(this DateTime @this, int hour, int minute, int second)
         {
             // An out-of-range hour, minute or second throws ArgumentOutOfRangeException.
-            DateTime result = new DateTime(@this.Year, @this.Month, @this.Day, hour, minute, second);
-            return result;
+            return new DateTime(@this.Year, @this.Month, @this.Day, hour, minute, second);
         }
 
         /// <summary>
@@ -131,8 +130,7 @@ namespace ZENSAVIK.Common.Extensions
         {
             // One bit per day, starting at Sunday: Sunday 0 gives 1, Wednesday 3 gives 8, Saturday
             // 6 gives 64.
-            DaysOfTheWeek dow = (DaysOfTheWeek)(short)(1 << ((int)day));
-            return dow;
+            return (DaysOfTheWeek)(1 << (int)day);
         }
 
         /// <summary>

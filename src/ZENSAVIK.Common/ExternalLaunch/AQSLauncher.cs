@@ -27,7 +27,7 @@ namespace ZENSAVIK.Common.ExternalLaunch
         /// <summary>
         /// A zero reply to IsEnabledCommand counts as running.
         /// </summary>
-        public bool IsRunning => _window != 0 && ExecCommand(new UIntPtr(IsEnabledCommand), new IntPtr(0)) == 0;
+        public bool IsRunning => _window != 0 && ExecCommand(new UIntPtr(IsEnabledCommand), IntPtr.Zero) == 0;
 
         public bool CanDisplay => true;
 
@@ -72,8 +72,7 @@ namespace ZENSAVIK.Common.ExternalLaunch
             UIntPtr result;
             // 0x0002 is SMTO_ABORTIFHUNG with a 5000 ms timeout. A successful send returns the
             // tool's reply; a failed send returns the Win32 error code, which is nonzero.
-            var error = NativeMethods.SendMessageTimeout(new IntPtr(_window), (uint)_message, command, param, 0x0002, 5000, out result) != 0 ? result.ToUInt32() : (uint)Marshal.GetLastWin32Error();
-            return (int)error;
+            return (int)(NativeMethods.SendMessageTimeout(new IntPtr(_window), (uint)_message, command, param, 0x0002, 5000, out result) != 0 ? result.ToUInt32() : (uint)Marshal.GetLastWin32Error());
         }
     }
 }

@@ -35,14 +35,14 @@ namespace ZENSAVIK.Common.ExternalLaunch
                 }
                 else
                 {
-                    NativeMethods.PostMessage((System.IntPtr)wnd, WM_APP_ONE_TOUCH_MIRACAST, (System.IntPtr)0, (System.IntPtr)0);
+                    NativeMethods.PostMessage((System.IntPtr)wnd, WM_APP_ONE_TOUCH_MIRACAST, System.IntPtr.Zero, System.IntPtr.Zero);
                 }
             }
             else
             {
                 // 0xffff is HWND_BROADCAST, so every top-level window receives the message. The
                 // web page is then opened as well.
-                NativeMethods.PostMessage((System.IntPtr)0xffff, WM_APP_ONE_TOUCH_MIRACAST, (System.IntPtr)0, (System.IntPtr)0);
+                NativeMethods.PostMessage((System.IntPtr)0xffff, WM_APP_ONE_TOUCH_MIRACAST, System.IntPtr.Zero, System.IntPtr.Zero);
                 SystemUtils.OpenUrl(WirelessDisplayInternetPath);
             }
         }
