@@ -37,9 +37,7 @@ namespace ZENSAVIK.UI.Common
                 var filePath = Path.Combine(ImagesFolder, fileName);
 
                 /* Load image */
-                var bmp = ZENSAVIK.Common.WPF.Utils.CreateBitmap(filePath);
-
-                return bmp;
+                return ZENSAVIK.Common.WPF.Utils.CreateBitmap(filePath);
             }
 
             return null;

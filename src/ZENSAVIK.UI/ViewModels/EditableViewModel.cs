@@ -54,8 +54,7 @@ namespace ZENSAVIK.UI.ViewModels
         /// </summary>
         public virtual TModel CopyModel()
         {
-            var cloneable = (ICloneable)Model;
-            return (TModel)cloneable.Clone();
+            return (TModel)Model.Clone();
         }
     }
 }

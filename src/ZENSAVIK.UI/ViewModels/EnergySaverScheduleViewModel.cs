@@ -97,8 +97,7 @@ namespace ZENSAVIK.UI.ViewModels
             {
                 // This uses the UI culture, so UpdateLocalizedFields must be called after the
                 // language changes.
-                string d = Thread.CurrentThread.CurrentUICulture.DateTimeFormat.GetDayName(Date.DayOfWeek);
-                return d.Capitalize();
+                return Thread.CurrentThread.CurrentUICulture.DateTimeFormat.GetDayName(Date.DayOfWeek).Capitalize();
             }
         }
 

@@ -305,17 +305,17 @@ namespace ZENSAVIK.UI.ViewModels
                             // The heading is added only once, when the first conflict is found.
                             if (str == null)
                             {
-                                str = new StringBuilder(ZENSAVIK.Common.Resources.Strings.Text.EnergySaverViewModel_UpdateAndValidate_The_following_tasks_conflict_with_this_schedule_);
+                                str = new StringBuilder(Text.EnergySaverViewModel_UpdateAndValidate_The_following_tasks_conflict_with_this_schedule_);
                                 str.Append(Environment.NewLine);
                             }
-                            str.AppendLine(string.Format(ZENSAVIK.Common.Resources.Strings.Text.EnergySaverViewModel_UpdateAndValidate__TaskNameParagraph, task.Type.GetTypeName()));
+                            str.AppendLine(string.Format(Text.EnergySaverViewModel_UpdateAndValidate__TaskNameParagraph, task.Type.GetTypeName()));
                         }
                     }
                 }
 
                 if (str != null)
                 {
-                    str.AppendLine(ZENSAVIK.Common.Resources.Strings.Text.EnergySaverViewModel_UpdateAndValidate_You_can_change_settings_on_PC_Health_Center_tab_);
+                    str.AppendLine(Text.EnergySaverViewModel_UpdateAndValidate_You_can_change_settings_on_PC_Health_Center_tab_);
                     res = str.ToString();
                 }
             }

@@ -145,7 +145,7 @@ namespace ZENSAVIK.UI.ViewModels
 
             // The culture is taken from the setting just saved, then applied to the resources so
             // the open screens relocalize.
-            System.Globalization.CultureInfo cultureFromString = CultureUtils.SetCulture(AppSettings.Default.CurrentLanguage);
+            CultureInfo cultureFromString = CultureUtils.SetCulture(AppSettings.Default.CurrentLanguage);
             CultureResources.ChangeCulture(cultureFromString);
         }
 
@@ -190,7 +190,7 @@ namespace ZENSAVIK.UI.ViewModels
             string presentationLanguage = null;
             foreach (KeyValuePair<string, string> language in SupportedLanguages)
             {
-                if (System.Globalization.CultureInfo.CreateSpecificCulture(language.Key).Equals(currentCulture))
+                if (CultureInfo.CreateSpecificCulture(language.Key).Equals(currentCulture))
                 {
                     presentationLanguage = language.Key;
                     break;

@@ -14,8 +14,7 @@ namespace ZENSAVIK.UI.Controls.MoveablePanel
 				var val = (double)value;
 				// A panel width of 120 gives a right margin of -120, which moves the panel beyond
 				// its right edge by its own width.
-				var res = new Thickness(0.0, 0.0, val * -1.0, 0.0);
-				return res;
+				return new Thickness(0.0, 0.0, val * -1.0, 0.0);
 			}
 			// Only double values are accepted; the conversion is one-way.
 			throw new NotSupportedException();

@@ -72,7 +72,7 @@ namespace ZENSAVIK.UI.ViewModels.Validation
             // leaves the first shutdown untouched. It lets a task late in the week see the first
             // shutdown of the next week, even when a wake-up comes first.
             TimeFrame tail = _timeLine.First(x => !x.IsWakeup);
-            tail.Time += 60*24*7;
+            tail.Time += MinutesInDay * 7;
             _timeLine.Add(tail);
 
             bool result = true;
