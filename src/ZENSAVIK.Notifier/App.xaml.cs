@@ -13,12 +13,12 @@ namespace ZENSAVIK.Notifier
     /// </summary>
     public partial class App
     {
+        private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
+
         /// <summary>
         /// Defaults the UI thread to Russian; set in the constructor, before the resources and the
         /// bootstrapper they hold are created.
         /// </summary>
-        private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
-
         public App()
         {
             Thread.CurrentThread.CurrentCulture = new CultureInfo("ru-RU");

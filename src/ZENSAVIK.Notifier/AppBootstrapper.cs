@@ -42,9 +42,9 @@ namespace ZENSAVIK.Notifier
         private static DispatcherTimer _checkEventLog;
         private static bool _notificationShown;
         private IKernel _kernel;
-        private System.Threading.Mutex _singleInstanceMutex;
+        private Mutex _singleInstanceMutex;
         private Timer _timer;
-        private System.Threading.Thread _waitableThread;
+        private Thread _waitableThread;
         /// <summary>
         /// Hidden window created with the bootstrapper; in -wakeup mode its SourceInitialized
         /// handler starts the exit and event-log timers.
@@ -133,7 +133,7 @@ namespace ZENSAVIK.Notifier
             bool close = true;
             // Background thread, so it never keeps the process alive. It stops the dispatcher and
             // releases Waiter so the loop below wakes.
-            _waitableThread = new System.Threading.Thread(() =>
+            _waitableThread = new Thread(() =>
             {
                 _namedMrse.Reset();
                 _namedMrse.WaitOne();

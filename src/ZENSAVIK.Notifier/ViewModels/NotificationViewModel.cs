@@ -35,7 +35,7 @@ namespace ZENSAVIK.Notifier.ViewModels
             // Reloaded per dialog, so each countdown uses the stored language rather than the
             // value read at startup.
             AppSettings.Default.Reload();
-            ZENSAVIK.Common.CultureUtils.SetCulture(AppSettings.Default.CurrentLanguage);
+            CultureUtils.SetCulture(AppSettings.Default.CurrentLanguage);
             _energySaverService = energySaverService;
                        
             // Keys are localized labels; two equal labels would make this initializer throw.
@@ -132,13 +132,12 @@ namespace ZENSAVIK.Notifier.ViewModels
                     Seconds -= 1;
                     // Fraction elapsed for the 0..1 progress bar; with 15 seconds left, (20 - 15)
                     // / 20 = 0.25.
-                    Progress = (TotalSeconds - Seconds) / 20D;
+                    Progress = (TotalSeconds - Seconds) / (double)TotalSeconds;
                     // The timer stops itself at zero so the sleep runs only once from the
                     // countdown.
                     if (Seconds == 0)
                     {
-                        var timer = (DispatcherTimer)s;
-                        timer.Stop();
+                        ((DispatcherTimer)s).Stop();
                         OnTimerOver();
                     }
                 }, ((FrameworkElement)view).Dispatcher);

@@ -28,9 +28,7 @@ namespace ZENSAVIK.Notifier.Views
             // A missing icon is only logged; the tray icon is still set up without an image.
             if (iconResource != null)
             {
-                var stream = iconResource.Stream;
-
-                _notifyIcon.Icon = new System.Drawing.Icon(stream);
+                _notifyIcon.Icon = new System.Drawing.Icon(iconResource.Stream);
             }
             else
             {
