@@ -43,10 +43,10 @@ namespace ZENSAVIK.UI.ViewModels
             _viewModel.GoToEnergySaver();
         }
 
-        public void GoToUsbLocker()
+        public void GoToUsbBlocker()
         {
-            Logger.Trace("GoToUsbLocker button pressed");
-            _viewModel.GoToUsbLocker();
+            Logger.Trace("GoToUsbBlocker button pressed");
+            _viewModel.GoToUsbBlocker();
         }
 
         public void GoToDataBackup()

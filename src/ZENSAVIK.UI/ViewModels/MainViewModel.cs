@@ -157,9 +157,9 @@ namespace ZENSAVIK.UI.ViewModels
         }
 
         /// <summary>
-        /// Activates UsbLockerView screen.
+        /// Activates UsbBlockerView screen.
         /// </summary>
-        public void GoToUsbLocker()
+        public void GoToUsbBlocker()
         {
             GoTo(UsbBlockerViewModel);
         }
