@@ -130,7 +130,7 @@ namespace ZENSAVIK.Common.Controls
             ChangedState(Days != 0);
         }
 
-        private void DayPicker_OnLoaded(object sender, RoutedEventArgs e)
+        private void DaysOfWeekSelector_OnLoaded(object sender, RoutedEventArgs e)
         {
             All.Content = Text.AllDaysShort;
             All.Tag = DaysOfTheWeek.AllDays;
