@@ -88,7 +88,7 @@ namespace ZENSAVIK.Common.Controls
 			ShowDays(Days);
 		}
 
-		private void ButtonAccept_OnClick(object sender, System.Windows.RoutedEventArgs e)
+		private void ButtonAccept_OnClick(object sender, RoutedEventArgs e)
 		{
 			ApplyValuesAndClose();
 			e.Handled = true;
